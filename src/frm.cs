@@ -30,12 +30,12 @@ namespace sqbSoftUpdae
 		private void frm_Load(object sender, System.EventArgs e)
 		{
 			this.Show();
-			Download("http://www.updates.example/download/update.zip",Application.StartupPath);
+			Download("https://www.updates.example/download/update.zip",Application.StartupPath);
 			bool   rsl=File.Exists(Application.StartupPath+"\\update.zip");
 			if(!rsl)
 			{
 				MessageBox.Show("系统自动下载升级包失败，请手工下载完成升级","提示:");
-				Process.Start("http://www.updates.example/download.aspx");
+				Process.Start("https://www.updates.example/download.aspx");
 			}
 			else
 			{
@@ -43,7 +43,7 @@ namespace sqbSoftUpdae
 				if(!rsl)
 				{
 					MessageBox.Show("系统自动升级失败，请关闭正在运行的软件重试一次，或手工下载升级包完成升级","提示:");
-					Process.Start("http://www.updates.example/download.aspx");
+					Process.Start("https://www.updates.example/download.aspx");
 				}
 			}
 			Thread.Sleep(1500);
@@ -76,6 +76,9 @@ namespace sqbSoftUpdae
 		}
 		private bool UnpackFiles(string file, string dir)
 		{
+			ZipInputStream s = null;
+			//解压文件夹里的文件时的创建文件流对象
+			FileStream streamWriter = null;
 			try
 			{
 				dir = dir.Replace("/", "\\");
@@ -83,13 +86,10 @@ namespace sqbSoftUpdae
 				string baseDir = Path.GetFullPath(dir);
 
 				//生成解压流对象
-				ZipInputStream s = new ZipInputStream(File.OpenRead(file));
+				s = new ZipInputStream(File.OpenRead(file));
 
 				//解压出来的文件或文件夹的完整路径
 				string pathToCreate;
-
-				//解压文件夹里的文件时的创建文件流对象
-				FileStream streamWriter;
 
 				//解压出来的文件或文件夹
 				ZipEntry theEntry;
@@ -142,6 +142,8 @@ namespace sqbSoftUpdae
 			}
 			catch (System.Exception e)
 			{
+				if (streamWriter != null) streamWriter.Close();
+				if (s != null) s.Close();
 				return false;
 			}
 		}
