@@ -54,7 +54,7 @@ namespace sqbSoftUpdae
 		{ 
 			WebClient myWebClient=new WebClient(); 
 			string FileName = URL.Substring(URL.LastIndexOf("/") + 1); 
-			string Dummy = Dir + "\\" + FileName; 
+			string FilePath = Dir + "\\" + FileName; 
 							WebRequest webRequest ; 
 			try
 			{
@@ -66,7 +66,7 @@ namespace sqbSoftUpdae
 			}
 			try
 			{
-				myWebClient.DownloadFile(URL,Dummy); 
+				myWebClient.DownloadFile(URL,FilePath); 
 			}
 			catch (Exception e)
 			{
