@@ -55,10 +55,9 @@ namespace sqbSoftUpdae
 			WebClient myWebClient=new WebClient(); 
 			string FileName = URL.Substring(URL.LastIndexOf("/") + 1); 
 			string FilePath = Dir + "\\" + FileName; 
-							WebRequest webRequest ; 
 			try
 			{
-				webRequest= WebRequest.Create(URL); 
+				WebRequest.Create(URL); 
 			}
 			catch (Exception e)
 			{
