@@ -119,7 +119,7 @@ namespace sqbSoftUpdae
 					{
 						streamWriter = File.Create(dir + theEntry.Name);
 						int size = 2048;
-						byte[] data = new byte[2048];
+						byte[] data = new byte[size];
 						while (true)
 						{
 							size = s.Read(data, 0, data.Length);
